@@ -7,5 +7,6 @@ namespace NSMsgCodec
     {
         Init = 0,
         ClearTablet = 1,    // ClearTablet clears the panel and starts collecting another signature.
+        Signing = 2,        // Sent by the service when the pad's point count grows while continuous signing is on.
     }
 }
