@@ -97,7 +97,7 @@ namespace NSMsgCodec
         Enum228 = 228,
         Enum229 = 229,
 
-        Enum230 = 220,
+        Enum230 = 230,
         Enum231 = 231,
         Enum232 = 232,
         Enum233 = 233,
@@ -141,7 +141,7 @@ namespace NSMsgCodec
         Enum328 = 328,
         Enum329 = 329,
 
-        Enum330 = 320,
+        Enum330 = 330,
         Enum331 = 331,
         Enum332 = 332,
         Enum333 = 333,
@@ -189,7 +189,7 @@ namespace NSMsgCodec
         Enum428 = 428,
         Enum429 = 429,
 
-        Enum430 = 420,
+        Enum430 = 430,
         Enum431 = 431,
         Enum432 = 432,
         Enum433 = 433,
