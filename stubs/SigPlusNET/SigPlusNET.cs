@@ -2,7 +2,8 @@
  * STAND-IN for the signature pad's SDK control. The pad is a device and no registry serves its SDK,
  * so this plain class (not a Windows Forms control, so the service needs no display) holds only the
  * members that the service calls. It keeps a signature as strokes of points in logical tablet
- * units; there is no pen, so points reach it only through ImportSigFile.
+ * units; there is no pen, so points reach it only through ImportSigFile. Until it is set up it draws
+ * a 100 by 100 tablet on a 100 by 100 image.
  *
  * Its signature file is plain text: one stroke a line, each point "x,y", points parted by a space,
  * every line ending in "\n". ExportSigFile writes that form and ImportSigFile reads it back, so a
@@ -21,16 +22,16 @@ namespace Topaz
         private List<List<Point>> m_strokes = new List<List<Point>>();
         private int m_tabletState;
         private int m_imageFileFormat;
-        private int m_imageXSize = 500;
-        private int m_imageYSize = 150;
+        private int m_imageXSize = 100;
+        private int m_imageYSize = 100;
         private int m_imagePenWidth = 1;
         private int m_justifyMode;
         private int m_tabletXStart;
         private int m_tabletXStop;
         private int m_tabletYStart;
         private int m_tabletYStop;
-        private int m_tabletLogicalXSize = 2000;
-        private int m_tabletLogicalYSize = 700;
+        private int m_tabletLogicalXSize = 100;
+        private int m_tabletLogicalYSize = 100;
 
         public Point Location { get; set; }
         public Size Size { get; set; }
