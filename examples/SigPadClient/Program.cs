@@ -58,9 +58,9 @@ namespace SigPadClient
             int length = m_stream.Read(buffer, 0, buffer.Length);
             string header = MsgCodec.ConvertToUnicode(buffer, length);
             byte[] byteArray = new byte[0];
-            int end = header.IndexOf("^^");
             if (header.StartsWith("V4.0^CLIENT_RESPONSE^GET^BYTE_ARRAY^"))
             {
+                int end = header.IndexOf("^^");
                 header = header.Substring(0, end);
                 byteArray = new byte[int.Parse(header.Split('^')[5])];
                 length -= end + 2;

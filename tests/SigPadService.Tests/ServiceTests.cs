@@ -78,9 +78,9 @@ namespace SigPadService.Tests
             byte[] buffer = new byte[MsgCodec.RX_BUFFER_SIZE];
             int length = m_stream.DataAvailable ? m_stream.Read(buffer, 0, buffer.Length) : 0;
             string text = MsgCodec.ConvertToUnicode(buffer, length);
-            int header = text.IndexOf("^^");
             if (text.StartsWith("V4.0^CLIENT_RESPONSE^GET^BYTE_ARRAY^"))
             {
+                int header = text.IndexOf("^^");
                 int size = int.Parse(text.Substring(0, header).Split('^')[5]);
                 while (length < header + 2 + size)
                 {
