@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.ServiceProcess;
 using System.Threading;
 using NSMsgCodec;
 using Xunit;
@@ -124,6 +125,14 @@ namespace SigPadService.Tests
                 Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", MsgCodec.PORT));
                 Assert.Contains("Init done on local host 127.0.0.1, port 4532", File.ReadAllText(RunningService.LogFile));
             }
+        }
+
+        [Fact]
+        public void InstallerNamesTheServiceAfterItsExecutable()
+        {
+            ServiceInstaller installer = new BELBEVIO.Simple.SimpleServiceInstaller().Installers.OfType<ServiceInstaller>().Single();
+            Assert.Equal("SigPadService", installer.ServiceName);
+            Assert.Equal("SigPadService.exe", Path.GetFileName(installer.Description));
         }
     }
 

@@ -4,11 +4,11 @@
  * process installer and a service installer to the Installers collection. The process installer
  * sets the account, and the service installer sets the start mode, the names and the description.
  * Both names and the description come from static fields that are read once, on first use of the
- * class, from the running process and its entry assembly.
+ * class, from the service's own assembly, which installutil loads and the service runs from.
  */
 using System.ComponentModel;
 using System.Configuration.Install;
-using System.Diagnostics;
+using System.IO;
 using System.Reflection;
 using System.ServiceProcess;
 
@@ -23,7 +23,7 @@ namespace BELBEVIO.Simple
 	/// <para/>
 	/// All we are doing here is telling the system what to call our service,
 	/// where to find it, and how to start it. It installs itself, then
-	/// configures the service with the name of the running process
+	/// configures the service with the name of the service's executable
 	/// (ServiceName), using a local system account, and a start type of
 	/// 'automatic'.
 	/// </summary>
@@ -67,7 +67,7 @@ namespace BELBEVIO.Simple
 		/// initialized.
 		/// </summary>
 		/// <returns>
-		/// The current running processes name.
+		/// The name of the service's executable, without its extension.
 		/// </returns>
 		public static string ServiceName
 		{
@@ -81,7 +81,7 @@ namespace BELBEVIO.Simple
 		/// in the services management console.
 		/// </summary>
 		/// <returns>
-		/// The location of the entry assembly.
+		/// The location of the service's assembly.
 		/// </returns>
 		public static string ServicePath
 		{
@@ -91,16 +91,16 @@ namespace BELBEVIO.Simple
 
 		#region Member Variables
 		/// <summary>
-		/// The name of the service. Set to the name of the process
-		/// running as the service
+		/// The name of the service. Set to the name of the executable
+		/// that runs as the service
 		/// </summary>
-		private static string m_serviceName = Process.GetCurrentProcess().ProcessName;
+		private static string m_serviceName = Path.GetFileNameWithoutExtension(Assembly.GetExecutingAssembly().Location);
 
 		/// <summary>
 		/// The path of the service. Set to the location of the assembly
-		/// that is launching the service
+		/// that runs as the service
 		/// </summary>
-		private static string m_servicePath = Assembly.GetEntryAssembly().Location;
+		private static string m_servicePath = Assembly.GetExecutingAssembly().Location;
 
 		/// <summary>
 		/// Service and serviceProcess installers. Used to set the 
