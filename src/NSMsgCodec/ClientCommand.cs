@@ -127,7 +127,12 @@ namespace NSMsgCodec
                             else if (splitStr[3].Equals("INTEGER_ARRAY"))
                             {
                                 res = i.GetIntegerArray((MsgIntegerArray)instance, ref values);
-                                res_msg = res_msg + value + "^" + res;
+                                res_msg = res_msg + values.Length + "^";
+                                for (j = 0; j < values.Length; j++)
+                                {
+                                    res_msg = res_msg + values[j] + "^";
+                                }
+                                res_msg = res_msg + res;
                             }
                             else if (splitStr[3].Equals("STRING"))
                             {
@@ -137,7 +142,12 @@ namespace NSMsgCodec
                             else if (splitStr[3].Equals("STRING_ARRAY"))
                             {
                                 res = i.GetStringArray((MsgStringArray)instance, ref strValues);
-                                res_msg = res_msg + strValue + "^" + res;
+                                res_msg = res_msg + strValues.Length + "^";
+                                for (j = 0; j < strValues.Length; j++)
+                                {
+                                    res_msg = res_msg + strValues[j] + "^";
+                                }
+                                res_msg = res_msg + res;
                             }
                             else if (splitStr[3].Equals("BYTE_ARRAY"))
                             {

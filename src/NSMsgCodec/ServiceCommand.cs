@@ -95,7 +95,7 @@ namespace NSMsgCodec
                                         {
                                             res = i.ReturnedGetIntegerArray((MsgIntegerArray)instance, values);
                                         }
-                                        res_msg = res_msg + values[0] + "...^" + res;
+                                        res_msg = res_msg + (len > 0 ? values[0].ToString() : "") + "...^" + res;
                                     }
                                 }
                                 else if (splitStr[3].Equals("STRING"))
@@ -118,7 +118,7 @@ namespace NSMsgCodec
                                             strArray[j] = splitStr[6 + j];
                                         }
                                         res = i.ReturnedGetStringArray((MsgStringArray)instance, strArray);
-                                        res_msg = res_msg + strArray[0] + "...^" + res;
+                                        res_msg = res_msg + (len > 0 ? strArray[0] : "") + "...^" + res;
                                     }
                                 }
                                 else if (splitStr[3].Equals("BYTE_ARRAY"))

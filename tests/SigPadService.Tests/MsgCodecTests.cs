@@ -58,6 +58,8 @@ namespace SigPadService.Tests
         [InlineData("V4.0^CLIENT_RESPONSE^GET^INTEGER_ARRAY^0^2^5^6^0", "IntegerArray 0 5,6", "5...^0")]
         [InlineData("V4.0^CLIENT_RESPONSE^GET^STRING^0^abc^0", "String 0 abc", "abc^0")]
         [InlineData("V4.0^CLIENT_RESPONSE^GET^STRING_ARRAY^0^2^a^b^0", "StringArray 0 a,b", "a...^0")]
+        [InlineData("V4.0^CLIENT_RESPONSE^GET^INTEGER_ARRAY^0^0^0", "IntegerArray 0 ", "...^0")]
+        [InlineData("V4.0^CLIENT_RESPONSE^GET^STRING_ARRAY^0^0^0", "StringArray 0 ", "...^0")]
         [InlineData("V4.0^CLIENT_RESPONSE^GET^BYTE_ARRAY^1^3^0", "ByteArray 1 3", "0")]
         [InlineData("V4.0^CLIENT_RESPONSE^SET^EVENT^0^0", null, "")]
         [InlineData("V4.0^SERVICE_COMMAND^SET^EVENT^2", "Event 2", "V4.0^SERVICE_RESPONSE^SET^EVENT^2^0")]
