@@ -113,15 +113,15 @@ namespace SigPadService.Tests
     public class StartTests
     {
         [Fact]
-        public void StartedServiceAnswersAndItsStopEndsRun()
+        public void StartedServiceAnswersAndItsStopEndsRunWhileAClientIsConnected()
         {
             using (RunningService service = new RunningService())
             {
                 using (Client client = new Client())
                 {
                     Assert.Equal("V4.0^CLIENT_RESPONSE^GET^INTEGER^1^1^0", client.Ask(MsgCodec.GetInteger((int)SigPadInteger.Connections)));
+                    Assert.True(service.Stop());
                 }
-                Assert.True(service.Stop());
                 Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", MsgCodec.PORT));
                 Assert.Contains("Init done on local host 127.0.0.1, port 4532", File.ReadAllText(RunningService.LogFile));
             }

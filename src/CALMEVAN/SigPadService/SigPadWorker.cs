@@ -125,7 +125,7 @@ namespace CALMEVAN.SigPadService
                         tcpClient = m_TcpListener.AcceptTcpClient();
                         networkStream = tcpClient.GetStream();
 
-                        while (!m_disconnected)
+                        while (!m_disconnected && m_running)
                         {
                             rxBuffer = new byte[131072];
                             offset = 0;
@@ -259,7 +259,7 @@ namespace CALMEVAN.SigPadService
                         m_disconnected = true;
                         ioExceptions++;
                     }
-                    if (m_disconnected)
+                    if (m_disconnected || !m_running)
                     {
                         networkStream.Close();
                         tcpClient.Close();
