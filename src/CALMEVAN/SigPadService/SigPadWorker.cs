@@ -40,6 +40,7 @@ namespace CALMEVAN.SigPadService
         /// </summary>
         public void Init()
         {
+            m_TcpListener = new TcpListener(IPAddress.Parse("127.0.0.1"), MsgCodec.PORT);
             try
             {
                 m_pollDelayMs = Convert.ToInt32(ConfigurationManager.AppSettings["PollDelayMs"]);
@@ -59,7 +60,6 @@ namespace CALMEVAN.SigPadService
                 }
 
                 m_writeLogDebugLevel = Convert.ToInt32(ConfigurationManager.AppSettings["WriteLogDebugLevel"]);
-                m_TcpListener = new TcpListener(IPAddress.Parse("127.0.0.1"), MsgCodec.PORT);
                 if (0 < m_writeLogDebugLevel)
                 {
                     SimpleService.WriteLog(string.Format("m_pollDelayMs : " + m_pollDelayMs + "  m_port " + MsgCodec.PORT));
@@ -590,6 +590,7 @@ namespace CALMEVAN.SigPadService
                         System.Drawing.Image signatureImage = m_tablet.GetSigImage();
                         filePathName = Path.GetTempFileName();
                         signatureImage.Save(filePathName);
+                        signatureImage.Dispose();
                         FileStream jpegIoStream = new FileStream(filePathName, FileMode.Open);
                         BinaryReader jpegReadStream = new BinaryReader(jpegIoStream);
                         byteArray = jpegReadStream.ReadBytes((int)jpegIoStream.Length);
