@@ -127,7 +127,7 @@ namespace CALMEVAN.SigPadService
 
                         while (!m_disconnected && m_running)
                         {
-                            rxBuffer = new byte[131072];
+                            rxBuffer = new byte[MsgCodec.RX_BUFFER_SIZE];
                             offset = 0;
 
                             if ((tcpClient.Connected)
