@@ -49,8 +49,8 @@ namespace CALMEVAN.SigPadService
                     m_pollDelayMs = 60;
                 }
 
-                int b = Convert.ToInt32(ConfigurationManager.AppSettings["EnableContinuousSig"]);
-                if (b == 0)
+                int enableContinuousSig = Convert.ToInt32(ConfigurationManager.AppSettings["EnableContinuousSig"]);
+                if (enableContinuousSig == 0)
                 {
                     m_enableContinuousSig = false;
                 }
