@@ -49,7 +49,7 @@ namespace NSMsgCodec
                             }
                             else if (splitStr[3].Equals("INTEGER"))
                             {
-                                conv = (splitStr.Length > 5) && Int32.TryParse(splitStr[5].ToString(), out value);
+                                conv = (splitStr.Length > 5) && Int32.TryParse(splitStr[5], out value);
                                 if (conv == true)
                                 {
                                     res = i.SetInteger((MsgInteger)instance, value);
@@ -58,14 +58,14 @@ namespace NSMsgCodec
                             }
                             else if (splitStr[3].Equals("INTEGER_ARRAY"))
                             {
-                                conv = (splitStr.Length > 5) && Int32.TryParse(splitStr[5].ToString(), out len)
+                                conv = (splitStr.Length > 5) && Int32.TryParse(splitStr[5], out len)
                                     && (len >= 0) && (len <= splitStr.Length - 6);
                                 if (conv == true)
                                 {
                                     values = new int[len];
                                     for (j = 0; j < len; j++)
                                     {
-                                        conv = Int32.TryParse(splitStr[6 + j].ToString(), out value);
+                                        conv = Int32.TryParse(splitStr[6 + j], out value);
                                         if (conv == true)
                                         {
                                             values[j] = value;
@@ -93,7 +93,7 @@ namespace NSMsgCodec
                             }
                             else if (splitStr[3].Equals("STRING_ARRAY"))
                             {
-                                conv = (splitStr.Length > 5) && Int32.TryParse(splitStr[5].ToString(), out len)
+                                conv = (splitStr.Length > 5) && Int32.TryParse(splitStr[5], out len)
                                     && (len >= 0) && (len <= splitStr.Length - 6);
                                 if (conv == true)
                                 {

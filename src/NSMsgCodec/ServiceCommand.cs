@@ -59,12 +59,12 @@ namespace NSMsgCodec
                         }
                         else if (splitStr[2].Equals("GET"))
                         {
-                            conv = Int32.TryParse(splitStr[4].ToString(), out instance);
+                            conv = Int32.TryParse(splitStr[4], out instance);
                             if (conv == true)
                             {
                                 if (splitStr[3].Equals("INTEGER"))
                                 {
-                                    conv = (splitStr.Length > 5) && Int32.TryParse(splitStr[5].ToString(), out value);
+                                    conv = (splitStr.Length > 5) && Int32.TryParse(splitStr[5], out value);
                                     if (conv == true)
                                     {
                                         res = i.ReturnedGetInteger((MsgInteger)instance, value);
@@ -73,14 +73,14 @@ namespace NSMsgCodec
                                 }
                                 else if (splitStr[3].Equals("INTEGER_ARRAY"))
                                 {
-                                    conv = (splitStr.Length > 5) && Int32.TryParse(splitStr[5].ToString(), out len)
+                                    conv = (splitStr.Length > 5) && Int32.TryParse(splitStr[5], out len)
                                         && (len >= 0) && (len <= splitStr.Length - 6);
                                     if (conv == true)
                                     {
                                         values = new int[len];
                                         for (j = 0; j < len; j++)
                                         {
-                                            conv = Int32.TryParse(splitStr[6 + j].ToString(), out value);
+                                            conv = Int32.TryParse(splitStr[6 + j], out value);
                                             if (conv == true)
                                             {
                                                 values[j] = value;
@@ -102,13 +102,13 @@ namespace NSMsgCodec
                                 {
                                     if (splitStr.Length > 5)
                                     {
-                                        res = i.ReturnedGetString((MsgString)instance, splitStr[5].ToString());
-                                        res_msg = res_msg + splitStr[5].ToString() + "^" + res;
+                                        res = i.ReturnedGetString((MsgString)instance, splitStr[5]);
+                                        res_msg = res_msg + splitStr[5] + "^" + res;
                                     }
                                 }
                                 else if (splitStr[3].Equals("STRING_ARRAY"))
                                 {
-                                    conv = (splitStr.Length > 5) && Int32.TryParse(splitStr[5].ToString(), out len)
+                                    conv = (splitStr.Length > 5) && Int32.TryParse(splitStr[5], out len)
                                         && (len >= 0) && (len <= splitStr.Length - 6);
                                     if (conv == true)
                                     {
