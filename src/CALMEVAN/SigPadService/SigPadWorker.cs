@@ -399,8 +399,7 @@ namespace CALMEVAN.SigPadService
             public int SetIntegerArray(MsgIntegerArray instance, int[] value)
             {
                 int status = 0;
-                SigPadIntegerArray sigPadInstance = (SigPadIntegerArray)instance;
-                    status = 1;
+                status = 1;
                 return (status);
             }
 
@@ -413,9 +412,7 @@ namespace CALMEVAN.SigPadService
             public int SetString(MsgString instance, string str)
             {
                 int status = 0;
-
-                SigPadString sigPadInstance = (SigPadString)instance;
-                    status = 1;
+                status = 1;
                 return (status);
             }
 
@@ -428,8 +425,7 @@ namespace CALMEVAN.SigPadService
             public int SetStringArray(MsgStringArray instance, string[] str)
             {
                 int status = 0;
-                SigPadStringArray sigPadInstance = (SigPadStringArray)instance;
-                    status = 1;
+                status = 1;
                 return (status);
             }
 
@@ -523,8 +519,7 @@ namespace CALMEVAN.SigPadService
             public int GetIntegerArray(MsgIntegerArray instance, ref int[] value)
             {
                 int status = 0;
-                SigPadIntegerArray sigPadInstance = (SigPadIntegerArray)instance;
-                    status = 1;
+                status = 1;
                 return (status);
             }
 
@@ -537,9 +532,6 @@ namespace CALMEVAN.SigPadService
             public int GetString(MsgString instance, ref string str)
             {
                 int status = 0;
-
-                SigPadString sigPadInstance = (SigPadString)instance;
-
                 str = "";
                 status = 1;
                 return (status);
@@ -554,8 +546,7 @@ namespace CALMEVAN.SigPadService
             public int GetStringArray(MsgStringArray instance, ref string[] str)
             {
                 int status = 0;
-                SigPadStringArray sigPadInstance = (SigPadStringArray)instance;
-                    status = 1;
+                status = 1;
                 return (status);
             }
 
