@@ -154,10 +154,10 @@ namespace NSMsgCodec
 
         /// <summary>
         /// The 400 block lines up with the pad's JPEG write codes: casting
-        /// SigPadErrorCode.WriteJPEGFileExists (401) yields Enum401.
+        /// SigPadErrorCode.WriteJPEGFileExists (401) yields WriteJPEGFileExists.
         /// </summary>
-        Enum400 = 400,
-        Enum401 = 401,
+        WriteJPEGFileFailed = 400,
+        WriteJPEGFileExists = 401,
         Enum402 = 402,
         Enum403 = 403,
         Enum404 = 404,

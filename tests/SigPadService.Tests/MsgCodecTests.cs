@@ -87,7 +87,7 @@ namespace SigPadService.Tests
         public void ResultCodesCastFromPadResults()
         {
             Assert.Equal(MsgErrorCode.Unsuccessful, (MsgErrorCode)SigPadErrorCode.Unsuccessful);
-            Assert.Equal(MsgErrorCode.Enum401, (MsgErrorCode)SigPadErrorCode.WriteJPEGFileExists);
+            Assert.Equal(MsgErrorCode.WriteJPEGFileExists, (MsgErrorCode)SigPadErrorCode.WriteJPEGFileExists);
             Assert.Equal("Enum230 Enum330 Enum430", string.Join(" ", new[] { 230, 330, 430 }.Select(code => ((MsgErrorCode)code).ToString())));
         }
     }
