@@ -137,7 +137,7 @@ namespace SigPadService.Tests
     }
 
     [Collection("Service port")]
-    public class PadJobTests : IClassFixture<RunningService>
+    public class PadRequestTests : IClassFixture<RunningService>
     {
         private const string Response = "V4.0^CLIENT_RESPONSE^";
 
